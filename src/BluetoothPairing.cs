@@ -83,9 +83,7 @@ namespace BluetoothPairing
             // Cleared before the new watcher starts so re-enumerated devices are not listed twice.
             this.resultCollection.Clear();
 
-            string selector = this.selector;
-
-            DeviceWatcher deviceWatcher = DeviceInformation.CreateWatcher(selector, null, DeviceInformationKind.AssociationEndpoint);
+            DeviceWatcher deviceWatcher = DeviceInformation.CreateWatcher(this.selector, null, DeviceInformationKind.AssociationEndpoint);
             this.deviceWatcherHelper.StartWatcher(deviceWatcher);
 
             // [非同期メソッド(Non-Blocking)]
