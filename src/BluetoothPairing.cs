@@ -185,9 +185,9 @@ namespace BluetoothPairing
 
             this.pairingInformation.Text = deviceInformationDisplay.ModelName + " (" + deviceInformationDisplay.SerialNo + ") とのペアリングを解除..";
 
-            DeviceUnpairingResult devicePairingResult = await deviceInformationDisplay.DeviceInformation.Pairing.UnpairAsync();
+            DeviceUnpairingResult deviceUnpairingResult = await deviceInformationDisplay.DeviceInformation.Pairing.UnpairAsync();
 
-            if (devicePairingResult.Status.ToString() == "Unpaired")
+            if (deviceUnpairingResult.Status.ToString() == "Unpaired")
             {
                 this.pairingInformation.Text = deviceInformationDisplay.ModelName + " (" + deviceInformationDisplay.SerialNo + ") とのペアリングを解除しました";
                 this.errorMessage.Text = "";
@@ -195,7 +195,7 @@ namespace BluetoothPairing
             else
             {
                 this.pairingInformation.Text = deviceInformationDisplay.ModelName + " (" + deviceInformationDisplay.SerialNo + ") とのペアリングの解除に失敗しました";
-                this.errorMessage.Text = $"Error: {devicePairingResult.Status}";
+                this.errorMessage.Text = $"Error: {deviceUnpairingResult.Status}";
             }
 
             // The port cell is cleared whether or not unpairing succeeded.
