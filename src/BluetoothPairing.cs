@@ -198,8 +198,13 @@ namespace BluetoothPairing
                 this.errorMessage.Text = $"Error: {deviceUnpairingResult.Status}";
             }
 
-            // The port cell is cleared whether or not unpairing succeeded.
-            this.sensorListView.CurrentRow.Cells[3].Value = "";
+            // The port cell is cleared whether or not unpairing succeeded, unless the list was
+            // rebuilt while awaiting and the row is gone.
+            if (this.sensorListView.CurrentRow?.DataBoundItem == deviceInformationDisplay)
+            {
+                this.sensorListView.CurrentRow.Cells[3].Value = "";
+            }
+
             this.UpdatePairingButtons();
             this.sensorListView.Enabled = true;
         }

@@ -71,6 +71,15 @@ namespace BluetoothPairing.Tests
                 Assert.Equal("", FormDriver.Cell(grid, 1, 3));
                 Assert.True(pairButton.Enabled);
                 Assert.False(unpairButton.Enabled);
+
+                // The list is rebuilt while unpairing is awaited.
+                pairButton.PerformClick();
+                FormDriver.PumpUntil(() => message.Text.EndsWith("しました") && unpairButton.Enabled);
+                unpairButton.PerformClick();
+                FormDriver.Click(form, "refreshButton");
+                FormDriver.PumpUntil(() => message.Text.EndsWith("解除しました") && grid.RowCount == 4);
+                Assert.Equal("AMWS020 (0A1B2C) とのペアリングを解除しました", message.Text);
+                Assert.True(grid.Enabled);
             });
         }
 
