@@ -181,7 +181,8 @@ namespace Windows.Devices.Enumeration
 
         public Task<DeviceUnpairingResult> UnpairAsync()
         {
-            return Task.Run(() => new DeviceUnpairingResult(BluetoothRadio.SetPaired(this.deviceInformation.Id, false) ? DeviceUnpairingResultStatus.Unpaired : DeviceUnpairingResultStatus.AlreadyUnpaired));
+            // As on a real radio, unpairing takes a moment, so the call returns before it ends.
+            return Task.Delay(500).ContinueWith(task => new DeviceUnpairingResult(BluetoothRadio.SetPaired(this.deviceInformation.Id, false) ? DeviceUnpairingResultStatus.Unpaired : DeviceUnpairingResultStatus.AlreadyUnpaired));
         }
     }
 
